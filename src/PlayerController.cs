@@ -39,3 +39,9 @@ public class PlayerController : MonoBehaviour
         MyState = PlayerState.Shooting;
     }
 }
+
+public enum PlayerState
+{
+    Aiming =0,
+    Shooting =1
+}
