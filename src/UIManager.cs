@@ -231,6 +231,8 @@ public class UIManager : MonoBehaviour
 
     public void SkipedTheRevivePanel()
     {
+        // The countdown would otherwise end this game over a second time.
+        StopAllCoroutines();
         revivePanel.SetActive(false);
         gameFailedPanel.SetActive(true);
         ShowInterstitialAds(); 
@@ -275,6 +277,7 @@ public class UIManager : MonoBehaviour
         // Shows exactly two coins, which fits because the revive only happens with no coins left.
         CoinsRemaining(2);
         GameManager.MyGameState = GameState.GamePlay;
+        PlayerController._instance.StartAiming();
     }
 
     IEnumerator HidePanelAfterRewardingPlayer()
