@@ -261,7 +261,7 @@ namespace UnityEngine
     /// <summary>Kept in a file, one key=value a line, so they survive a restart of the program.</summary>
     public static class PlayerPrefs
     {
-        public static string path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "coin-flick-prefs.txt");
+        public static string path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.DoNotVerify), "coin-flick-prefs.txt");
 
         static Dictionary<string, int> Read() => File.Exists(path)
             ? File.ReadAllLines(path).Select(line => line.Split('=')).ToDictionary(pair => pair[0], pair => int.Parse(pair[1]))
