@@ -223,7 +223,7 @@ public class GameManager : MonoBehaviour
 
     public void CoinShot()
     {
-        // Counts coins still in flight; FailedToPot decrements it, so game over waits until every
+        // Counts coins still in flight; a pot or a miss decrements it, so game over waits until every
         // flown coin has settled.
         coinCountForFailed++;
         Debug.Log("CoinShot");
@@ -235,7 +235,8 @@ public class GameManager : MonoBehaviour
     {
         Debug.Log("SuccessfullyPotted");
         // Each potted coin takes one potable; the round is complete at zero. With targets left but
-        // no coins, aiming does not restart.
+        // no coins, the round fails.
+        coinCountForFailed--;
         levelManager.currentLevel.selectedRound.totalPotables--;
         if (levelManager.currentLevel.selectedRound.totalPotables <= 0)
         {
@@ -250,6 +251,11 @@ public class GameManager : MonoBehaviour
         else if (levelManager.currentLevel.selectedRound.totalCoinsAvailable > 0)
         {
             PlayerController._instance.StartAiming();
+        }
+        else
+        {
+            UIManager._instance.LevelFailed();
+            MyGameState = GameState.GameOver;
         }
     }
 

@@ -152,6 +152,15 @@ public class JobTests
         Play("flick 300 0", "wait 6");
         Assert.Equal(GameState.GameOver, GameManager.MyGameState);
         Assert.True(UI.revivePanel.activeSelf);
+        // With two targets, a pot and a miss in either order leave none of the two coins and fail the round.
+        Play("click RestartGame");
+        StartRound(1, 0);
+        Play("flick 1000 0", "wait 6", "flick 300 0", "wait 6");
+        Assert.Equal(GameState.GameOver, GameManager.MyGameState);
+        Assert.True(UI.revivePanel.activeSelf);
+        Play("click RestartLavel", "wait 5", "flick 300 0", "wait 6", "flick 1000 0", "wait 3");
+        Assert.Equal(GameState.GameOver, GameManager.MyGameState);
+        Assert.True(UI.revivePanel.activeSelf);
     }
 
     [Fact]
