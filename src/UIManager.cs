@@ -97,24 +97,24 @@ public class UIManager : MonoBehaviour
         // one flies from the star's screen position to its slot.
         if (starCount == 1)
         {
-            Vector3 destroyedPos = uiStarGO1.transform.position;
+            Vector3 slotPos = uiStarGO1.transform.position;
             uiStarGO1.transform.position = starPos;
             uiStarGO1.SetActive(true);
-            LeanTween.move(uiStarGO1,destroyedPos, 1);
+            LeanTween.move(uiStarGO1,slotPos, 1);
         }
         else if (starCount == 2)
         {
-            Vector3 destroyedPos = uiStarGO2.transform.position;
+            Vector3 slotPos = uiStarGO2.transform.position;
             uiStarGO2.transform.position = starPos;
             uiStarGO2.SetActive(true);
-            LeanTween.move(uiStarGO2, destroyedPos, 1);
+            LeanTween.move(uiStarGO2, slotPos, 1);
         }
         else if (starCount == 3)
         {
-            Vector3 destroyedPos = uiStarGO3.transform.position;
+            Vector3 slotPos = uiStarGO3.transform.position;
             uiStarGO3.transform.position = starPos;
             uiStarGO3.SetActive(true);
-            LeanTween.move(uiStarGO3, destroyedPos, 1);
+            LeanTween.move(uiStarGO3, slotPos, 1);
         }
     }
 
