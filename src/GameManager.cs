@@ -300,7 +300,6 @@ public class GameManager : MonoBehaviour
 
     public SingleLevel GetSelectedLevel()
     {
-        int index = UIManager._instance.selectedLevel;
-        return levelManager.myLevels[index];
+        return levelManager.myLevels[UIManager._instance.selectedLevel];
     }
 }
