@@ -50,7 +50,7 @@ public class UIManager : MonoBehaviour
     {
         _instance = this;
 
-        //if $we have restared then we will start the game
+        //if we have restarted then we will start the game
         if(isLevelRestarting == true){
             isLevelRestarting = false;
             selectedLevel = selectedGlobalLevel;
